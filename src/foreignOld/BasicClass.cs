@@ -1,0 +1,26 @@
+namespace Algorithm
+{
+    using System.Collections.Generic;
+    using System.Windows.Forms;
+
+    public abstract class BasicClass
+    {
+        public virtual void parameterCalculate()
+        {
+        }
+
+        public virtual void calculation()
+        {
+        }
+
+        public virtual List<string> resultOutput()
+        {
+            return this.simpleResultOutput();
+        }
+
+        public virtual List<string> simpleResultOutput()
+        {
+            return new List<string>();
+        }
+    }
+}
