@@ -1,7 +1,6 @@
 namespace Algorithm
 {
     using System.Collections.Generic;
-    using System.Windows.Forms;
 
     abstract class LevelCalculationInDegree
     {

@@ -1,7 +1,6 @@
 namespace Algorithm
 {
     using System;
-    using System.Windows.Forms;
     public class LevelPointInDegree
     {
         public string number;

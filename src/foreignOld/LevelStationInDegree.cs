@@ -3,7 +3,6 @@ namespace Algorithm
     using System;
     using System.Collections.Generic;
     using System.Text;
-    using System.Windows.Forms;
 
     //this class is about a specific level station object
 

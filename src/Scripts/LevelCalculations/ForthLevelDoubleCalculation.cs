@@ -1,9 +1,7 @@
-using DotNetRtfWriter;
 using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
-using System.Windows.Forms;
 
 namespace Algorithm
 {
@@ -569,7 +567,10 @@ namespace Algorithm
                 stations[(i - 1) * 2 + 1].currentId = list.Count;
                 stations[(i - 1) * 2 + 1].lastNumber = stations[(i - 1) * 2 + 1].number;
                 if (i != 1)
+                {
                     stations[(i - 1) * 2 + 1].number = stations[(i - 2) * 2 + 1].number;
+                    stations[(i - 1) * 2 + 1].pointType = stations[(i - 2) * 2 + 1].pointType;
+                }
             }
             stations = list;
 

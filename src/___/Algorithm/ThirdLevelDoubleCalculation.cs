@@ -401,8 +401,10 @@ namespace Algorithm {
                 levelStations1.Add(stations[id * 2 - 1]);
                 stations[id * 2 - 1].currentId = levelStations1.Count;
                 stations[id * 2 - 1].lastNumber = stations[id * 2 - 1].number;
-                if (id != 1)
+                if (id != 1) {
                     stations[id * 2 - 1].number = stations[id * 2 - 3].number;
+                    stations[id * 2 - 1].pointType = stations[id * 2 - 3].pointType;
+                }
             }
             stations = levelStations1;
             stations[0].lastNumber = startPt.number;

@@ -69,7 +69,7 @@ namespace Algorithm
         /// </summary>
         public static double RD_allow = 5;
 
-        void calculate()
+        public void calculate()
         {
             #region Calculate fh&modifiedHeights
             if (type != LevelRouteType.Start)
