@@ -224,6 +224,7 @@ namespace Algorithm
             else
                 deltar = 3;
             maxl = 30;
+            maxH = 2.8;
             deltaR = 0.3;
             deltah = 0.4;
 
@@ -408,7 +409,6 @@ namespace Algorithm
                 max = MathTools.getMax(new double[] { h1, h2, h3, h4 });
                 if ((min >= minH) && (max <= maxH))
                 {
-                    b = true;
                     str1 += "h=" + MathTools.SimplifyRoundStr(max, 1) + "m;";
 					alert_new = "视线高度h="+ MathTools.SimplifyRoundStr(min, 1) + "m≥" + MathTools.RoundStr(minH, 2, false) + "m;";
 					str2.Add(alert_new);
@@ -439,7 +439,6 @@ namespace Algorithm
                 min = MathTools.getMin(new double[] { h1, h2 });
                 if (min >= minH)
                 {
-                    b = true;
                     str1 += "h=" + MathTools.SimplifyRoundStr(min, 1) + "m;";
 					alert_new = "视线高度h=" + MathTools.SimplifyRoundStr(min, 1) + "m≥" + MathTools.RoundStr(minH, 1, false) + "m;";
 					str2.Add(alert_new);
@@ -459,7 +458,6 @@ namespace Algorithm
                 double dr1 = MathTools.ConvertReading(FirstLevelCalculation.ReadingUnit, (station.backUpWire + station.backDownWire) / 2.0 - station.backSight1);
                 if (Math.Abs(dr1) <= deltar)
                 {
-                    b = true;
                     str1 += "Δr后=" + MathTools.SimplifyRoundStr(dr1, 1) + "mm;";
 					alert_new = "上下丝读数平均值与中丝读数的差Δr(后视)=" + LevelStationInDegree.LineBreak + (MathTools.SimplifyRoundStr(dr1, 1) + "mm≤" + MathTools.RoundStr(deltar, 1, false)+ "mm;");
 					str2.Add(alert_new);
@@ -475,7 +473,6 @@ namespace Algorithm
                 double dr2 = MathTools.ConvertReading(FirstLevelCalculation.ReadingUnit, (station.foreUpWire + station.foreDownWire) / 2.0 - station.foreSight1);
                 if (Math.Abs(dr2) <= deltar)
                 {
-                    b = true;
                     str1 += "Δr前=" + MathTools.SimplifyRoundStr(dr2, 1) + "mm;";
 					alert_new = "上下丝读数平均值与中丝读数的差Δr(前视)=" + LevelStationInDegree.LineBreak + (MathTools.SimplifyRoundStr(dr2, 1) + "mm≤" + MathTools.RoundStr(deltar, 1, false) + "mm;");
 					str2.Add(alert_new);
@@ -616,7 +613,7 @@ namespace Algorithm
             {
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
-                distanceOfLevelPt += D / 1000;
+                distanceOfLevelPt += station.distance / 1000;
                 if (station.pointType == 2 || station.pointType == 3)
                 {
                     //一个分段就是单节水准线路

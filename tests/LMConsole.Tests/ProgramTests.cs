@@ -102,5 +102,12 @@ namespace Algorithm.Tests
 
             Assert.Equal(expected, run(route));
         }
+
+        [Fact]
+        public void RouteStationReadingDifferenceChecksBothSights()
+        {
+            Assert.True(new LevelStation(new[] { 1400.0, 1402 }, new[] { 1200.0, 1204 }).isReadingDifferenceInRange());
+            Assert.False(new LevelStation(new[] { 1400.0, 1402 }, new[] { 1200.0, 1206 }).isReadingDifferenceInRange());
+        }
     }
 }

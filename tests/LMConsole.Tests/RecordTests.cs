@@ -134,6 +134,80 @@ namespace Algorithm.Tests
         }
 
         /// <summary>
+        /// 第1站视距差(或视线高度)超限，其后各项合格：该站仍判为超限
+        /// </summary>
+        [Theory]
+        [InlineData(Records.FirstDigital, "24312;24318", "28312;28318")]
+        [InlineData(Records.FirstOptical, "1505.72|1265.72", "1525.72|1245.72")]
+        [InlineData(Records.FirstOptical, "1505.72|1265.72|1241.46|998.46|||1385.42|1120.36|4400.97", "480|240|1241.46|998.46|||360|1120.36|3375.55")]
+        [InlineData(Records.SecondDigital, "42010;42030", "46010;46030")]
+        [InlineData(Records.SecondOptical, "1734.2|1314.2", "1754.2|1294.2")]
+        public void AStationPastALimitFailsItsCheck(string str, string readings, string pastTheLimit)
+        {
+            LevelCalculationInDegree record = Program.createRecord(str.Replace(readings, pastTheLimit));
+            record.setInitialParas();
+            string str1 = "";
+            List<string> str2 = new List<string>();
+
+            Assert.False(record.checkStation(record.getStations()[0], ref str1, ref str2));
+            //只有一项超限(视距差超限时累计视距差亦超限)
+            Assert.Single(str2, s => s.Contains("<color=#ff0000ff>") && !s.Contains("∑d"));
+        }
+
+        /// <summary>
+        /// 推算数据模式下测站距离由宿主程序给出，按距离平差仍按各段距离分配闭合差
+        /// </summary>
+        [Theory]
+        [InlineData(Records.FirstOptical)]
+        [InlineData(Records.SecondOptical)]
+        [InlineData(Records.ThirdOptical)]
+        [InlineData(Records.ThirdDoubleOptical)]
+        [InlineData(Records.FourthOptical)]
+        [InlineData(Records.FourthDoubleOptical)]
+        public void AdjustmentByDistanceInCalculationMode(string str)
+        {
+            string[] header = str.Split('/')[0].Split('|');
+            string stations = str.Substring(str.IndexOf('/'));
+            header[6] = "False";
+            LevelCalculationInDegree measured = Program.createRecord(string.Join("|", header) + stations);
+            calculate(measured);
+            string[] expected = measured.ConsoleDetailedAdjustmentTable();
+
+            header[14] = "True";
+            LevelCalculationInDegree calculated = Program.createRecord(string.Join("|", header) + stations);
+            foreach (LevelStationInDegree station in calculated.getStations())
+            {
+                station.distance = measured.getStations().Single(s => s.id == station.id).distance;
+            }
+            calculate(calculated);
+            Assert.Equal(expected, calculated.ConsoleDetailedAdjustmentTable());
+        }
+
+        /// <summary>
+        /// 再次计算时限差按当时的设置重新取值
+        /// </summary>
+        [Fact]
+        public void LimitsFollowTheSettingsOfEachCalculation()
+        {
+            SecondLevelCalculation second = new SecondLevelCalculation(Records.SecondOptical);
+            second.setInitialParas();
+            SecondLevelCalculation.Is1CmRule = true;
+            second.setInitialParas();
+            Assert.Equal(3 + MathTools.Infinitesimal, second.deltar);
+
+            ThirdLevelDoubleCalculation third = new ThirdLevelDoubleCalculation(Records.ThirdDoubleOptical);
+            third.setInitialParas();
+            ThirdLevelDoubleCalculation.IsOpticalMicrometer = false;
+            third.setInitialParas();
+            Assert.Equal(2 + MathTools.Infinitesimal, third.deltaR);
+
+            FirstLevelCalculation first = new FirstLevelCalculation(Records.FirstOptical);
+            first.setInitialParas();
+            first.setInitialParas();
+            Assert.Equal(2.8 + MathTools.Infinitesimal, first.maxH);
+        }
+
+        /// <summary>
         /// 左路线中间的水准点在倒序后仍落在该点上
         /// </summary>
         [Fact]

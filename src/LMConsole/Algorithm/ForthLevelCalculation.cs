@@ -540,7 +540,7 @@ namespace Algorithm
             {
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
-                distanceOfLevelPt += dist_h1_minus_h2 / 1000;
+                distanceOfLevelPt += station.distance / 1000;
                 if (station.pointType == 2 || station.pointType == 3)
                 {
                     LevelPointInDegree p = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);

@@ -123,6 +123,10 @@ namespace Algorithm
             {
                 deltar = 1.5f;
             }
+            else
+            {
+                deltar = 3f;
+            }
             maxl = 50f;
             maxH = 2.8;
             deltaR = 0.4;
@@ -315,7 +319,6 @@ namespace Algorithm
                 double maxiH = MathTools.getMax(new double[] { l2, L2, l1, hh });
                 if (miniH >= minH && maxiH <= maxH)
                 {
-                    isSatisfied = true;
                     str1 = str1  + "h=" + MathTools.SimplifyRoundStr(maxiH, 1) + "m;";
                     str2.Add("视线高度h=" + MathTools.SimplifyRoundStr(miniH, 1) +
                             "m≥" + MathTools.RoundStr(minH, 2, false) + "m;");
@@ -346,7 +349,6 @@ namespace Algorithm
                 double miniH = MathTools.getMin(new double[] { l2, L2 });
                 if (miniH >= minH)
                 {
-                    isSatisfied = true;
                     str1 = str1  + "h=" + MathTools.SimplifyRoundStr(miniH, 1) + "m;";
                     str2.Add("视线高度h=" + MathTools.SimplifyRoundStr(miniH, 1) +
                         "m≥" + MathTools.RoundStr(minH, 1, false) + "m;");
@@ -369,7 +371,6 @@ namespace Algorithm
                     (station.backUpWire + station.backDownWire) / 2.0 - station.backSight1);
                 if (Math.Abs(deltar_l2) <= deltar)
                 {
-                    isSatisfied = true;
                     str1 = str1 + "Δr后=" + MathTools.SimplifyRoundStr(deltar_l2, 1) + "mm;";
                     str2.Add("上下丝读数平均值与中丝读数的差Δr(后视)="+ LevelStationInDegree.LineBreak+MathTools.SimplifyRoundStr(deltar_l2, 1) +
                         "mm≤" + MathTools.RoundStr(deltar, 1, false) + "mm;");
@@ -388,7 +389,6 @@ namespace Algorithm
                     (station.foreUpWire + station.foreDownWire) / 2.0 - station.foreSight1);
                 if (Math.Abs(deltar_h2) <= deltar)
                 {
-                    isSatisfied = true;
                     str1 = str1 + "Δr前=" + MathTools.SimplifyRoundStr(deltar_h2, 1) + "mm;";
                     str2.Add("上下丝读数平均值与中丝读数的差Δr(前视)="+ LevelStationInDegree.LineBreak+MathTools.SimplifyRoundStr(deltar_h2, 1) +
                         "mm≤" + MathTools.RoundStr(deltar, 1, false) + "mm;");
@@ -544,7 +544,7 @@ namespace Algorithm
             if (levelPoints != null) {
                 measuredDiff = measuredDiff + MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations = numberOfStations + 1;
-                distanceOfLevelPt = distanceOfLevelPt + deltalIn10m / 1000.0;
+                distanceOfLevelPt = distanceOfLevelPt + station.distance / 1000.0;
                 if (station.pointType == 2 || station.pointType == 3) {
                     LevelPointInDegree levelPoint =
                         new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);

@@ -522,7 +522,7 @@ namespace Algorithm
             {
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
-                distanceOfLevelPt += l2 / 1000.0;
+                distanceOfLevelPt += station.distance / 1000.0;
                 if (station.pointType == 2 || station.pointType == 3)
                 {
                     LevelPointInDegree levelPt = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);

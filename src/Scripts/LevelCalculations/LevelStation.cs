@@ -28,7 +28,8 @@ namespace Algorithm
         }
         public bool isReadingDifferenceInRange()
         {
-            if (Math.Abs(backSights[0] - backSights[1]) <= LevelCalculation.RD_allow)
+            if (Math.Abs(backSights[0] - backSights[1]) <= LevelCalculation.RD_allow
+                && Math.Abs(foreSights[0] - foreSights[1]) <= LevelCalculation.RD_allow)
             {
                 return true;
             }

@@ -103,6 +103,9 @@ namespace Algorithm {
             if (IsOpticalMicrometer) {
                 deltaR = 1;
                 deltah = 1.5;
+            } else {
+                deltaR = 2;
+                deltah = 3;
             }
             vr = 2;
             svr = 5;
@@ -370,7 +373,7 @@ namespace Algorithm {
             if (levelPoints != null) {
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
-                distanceOfLevelPt += distances / 1000;
+                distanceOfLevelPt += station.distance / 1000;
                 if (station.pointType == 2 || station.pointType == 3) {
                     LevelPointInDegree levelPoints1 = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
                     levelPoints.Add(levelPoints1);

@@ -422,7 +422,7 @@ namespace Algorithm
             {
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
-                distanceOfLevelPt += sum / 1000;//改正数相关操作,由米转换为公里为单位
+                distanceOfLevelPt += station.distance / 1000;//改正数相关操作,由米转换为公里为单位
                 if (station.pointType == 2 || station.pointType==3) //添加施测结果
                 {
                     LevelPointInDegree ptHasNoHeight = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
