@@ -659,8 +659,8 @@ namespace Algorithm
 				}
 				else
 				{
-					List<string> haha = new List<string>();
-					checkStation(stations[i], ref alert, ref haha);
+					List<string> checkStr = new List<string>();
+					checkStation(stations[i], ref alert, ref checkStr);
 				}
 				sumDeltah += MathTools.ConvertHeight(ReadingUnit, stations[i].averageH);
                 sumOfL += stations[i].distance / 1000;

@@ -144,7 +144,7 @@ namespace Algorithm {
         public override bool checkStation(LevelStationInDegree station, ref string str1, ref List<string> str2) {
             bool isAllRight = true;
             string temps = "";
-            double L = 0, distances = 0;
+            double l = 0, distances = 0;
             if (!isCaluclateMode) {
                 if (IsDigitalLevel) {
                     station.backDist = MathTools.GetAverageValue(station.backVLs);
@@ -158,15 +158,15 @@ namespace Algorithm {
                     backDist = MathTools.ConvertHeight(ReadingUnit, station.backDist);
                     foreDist = MathTools.ConvertHeight(ReadingUnit, station.foreDist);
                 }
-                L = Math.Max(backDist, foreDist);
+                l = Math.Max(backDist, foreDist);
                 distances = backDist + foreDist;
-                if (L <= maxl) {
-                    str1 += "l=" + MathTools.SimplifyRoundStr(L, 1) + "m;";
-                    str2.Add("视线长度l=" + MathTools.SimplifyRoundStr(L, 1) + "m≤" + MathTools.RoundStr(maxl, 1, true) + "m;");
+                if (l <= maxl) {
+                    str1 += "l=" + MathTools.SimplifyRoundStr(l, 1) + "m;";
+                    str2.Add("视线长度l=" + MathTools.SimplifyRoundStr(l, 1) + "m≤" + MathTools.RoundStr(maxl, 1, true) + "m;");
                 } else {
                     isAllRight = false;
-                    str1 += OtherTools.AlertStr("l=" + MathTools.SimplifyRoundStr(L, 1) + "m;");
-                    temps = "视线长度l=" + MathTools.SimplifyRoundStr(L, 1) + "m＞" + MathTools.RoundStr(maxl, 1, true) + "m;";
+                    str1 += OtherTools.AlertStr("l=" + MathTools.SimplifyRoundStr(l, 1) + "m;");
+                    temps = "视线长度l=" + MathTools.SimplifyRoundStr(l, 1) + "m＞" + MathTools.RoundStr(maxl, 1, true) + "m;";
                     str2.Add(OtherTools.AlertStr(temps));
                 }
                 station.distance = distances;
@@ -293,7 +293,7 @@ namespace Algorithm {
             }
             station.deltah1 = station.backSight1 - station.foreSight1;
             double deltah1 = MathTools.ConvertReading(ReadingUnit, station.deltah1);
-            string unitString = "基、辅分划所测高差的差";
+            string diffName = "基、辅分划所测高差的差";
             station.deltah2 = station.backSight2 - station.foreSight2;
             double deltah2 = MathTools.ConvertReading(ReadingUnit, station.deltah2);
             if (!IsDigitalLevel) {
@@ -306,17 +306,17 @@ namespace Algorithm {
                         deltah2 += Math.Pow(-1, station.id / 2) * (BackRuleK - ForeRuleK);
                     }
                 }
-                unitString = "黑红面所测高差的差";
+                diffName = "黑红面所测高差的差";
             }
             double deltaH = deltah1 - deltah2;
             station.deltah1minush2 = deltaH;
             if (Math.Abs(deltaH) <= deltah) {
                 str1 += "Δh=" + MathTools.SimplifyRoundStr(deltaH, 1) + "mm;";
-                str2.Add(unitString + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltaH, 1) + "mm≤" + MathTools.RoundStr(deltah, 1, false) + "mm;");
+                str2.Add(diffName + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltaH, 1) + "mm≤" + MathTools.RoundStr(deltah, 1, false) + "mm;");
             } else {
                 isAllRight = false;
                 str1 += OtherTools.AlertStr("Δh=" + MathTools.SimplifyRoundStr(deltaH, 1) + "mm;");
-                temps = unitString + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltaH, 1) + "mm＞" + MathTools.RoundStr(deltah, 1, false) + "mm;";
+                temps = diffName + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltaH, 1) + "mm＞" + MathTools.RoundStr(deltah, 1, false) + "mm;";
                 str2.Add(OtherTools.AlertStr(temps));
             }
             station.averageH = (station.deltah1 + station.deltah2) / 2;
@@ -375,8 +375,8 @@ namespace Algorithm {
                 numberOfStations++;
                 distanceOfLevelPt += station.distance / 1000;
                 if (station.pointType == 2 || station.pointType == 3) {
-                    LevelPointInDegree levelPoints1 = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
-                    levelPoints.Add(levelPoints1);
+                    LevelPointInDegree levelPt = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
+                    levelPoints.Add(levelPt);
                     measuredDiff = 0;
                     numberOfStations = 0;
                     distanceOfLevelPt = 0;

@@ -332,7 +332,7 @@ namespace Algorithm
             double dist_h1;
             double dist_h2;
             double dist = 0;
-            double dist_h1_minus_h2 = 0;
+            double dist_h1_plus_h2 = 0;
 
             //当不是计算模式时
             if (!isCaluclateMode)
@@ -362,8 +362,8 @@ namespace Algorithm
                 //最大视线长度
                 dist = Math.Max(dist_h1, dist_h2);
                 //前后视线长度之和
-                dist_h1_minus_h2 = dist_h1 + dist_h2;
-                string foreStr = "";
+                dist_h1_plus_h2 = dist_h1 + dist_h2;
+                string alertStr = "";
                 if (dist <= maxl)
                 {
                     str1 += "l=" + MathTools.SimplifyRoundStr(dist, 1) + "m;";
@@ -373,10 +373,10 @@ namespace Algorithm
                 {
                     b1 = false;
                     str1 += OtherTools.AlertStr("l=" + MathTools.SimplifyRoundStr(dist, 1) + "m;");
-                    foreStr = "视线长度l=" + MathTools.SimplifyRoundStr(dist, 1) + "m＞" + MathTools.RoundStr(maxl, 1, true) + "m;";
-                    str2.Add(OtherTools.AlertStr(foreStr));
+                    alertStr = "视线长度l=" + MathTools.SimplifyRoundStr(dist, 1) + "m＞" + MathTools.RoundStr(maxl, 1, true) + "m;";
+                    str2.Add(OtherTools.AlertStr(alertStr));
                 }
-                station.distance = dist_h1_minus_h2;
+                station.distance = dist_h1_plus_h2;
                 double dist_h1minush2 = dist_h1 - dist_h2;
                 station.differenceOfDist = dist_h1minush2;
                 //前后视距差d=2.1m≤±3.0m;
@@ -389,8 +389,8 @@ namespace Algorithm
                 {
                     b1 = false;
                     str1 += OtherTools.AlertStr("d=" + MathTools.SimplifyRoundStr(dist_h1minush2, 1) + "m;");
-                    foreStr = "前后视距差d=" + MathTools.SimplifyRoundStr(dist_h1minush2, 1) + "m＞" + MathTools.RoundStr(vr, 1, false) + "m;";
-                    str2.Add(OtherTools.AlertStr(foreStr));
+                    alertStr = "前后视距差d=" + MathTools.SimplifyRoundStr(dist_h1minush2, 1) + "m＞" + MathTools.RoundStr(vr, 1, false) + "m;";
+                    str2.Add(OtherTools.AlertStr(alertStr));
                 }
                 //累计视距差∑d=2.1m≤±3.0m；
                 if (station.id == 1) station.sumOfVr = dist_h1minush2;
@@ -406,8 +406,8 @@ namespace Algorithm
                 {
                     b1 = false;
                     str1 += OtherTools.AlertStr("∑d=" + MathTools.SimplifyRoundStr(sumOfDist_h1minush2, 1) + "m;");
-                    foreStr = "累计视距差∑d=" + MathTools.SimplifyRoundStr(sumOfDist_h1minush2, 1) + "m＞" + MathTools.RoundStr(svr, 1, false) + "m;";
-                    str2.Add(OtherTools.AlertStr(foreStr));
+                    alertStr = "累计视距差∑d=" + MathTools.SimplifyRoundStr(sumOfDist_h1minush2, 1) + "m＞" + MathTools.RoundStr(svr, 1, false) + "m;";
+                    str2.Add(OtherTools.AlertStr(alertStr));
                 }
             }
             //数字型仪器
@@ -637,17 +637,17 @@ namespace Algorithm
                 strs.Add(tempstr);
             }
             //路线总长L=0.36km≤[L]=100km;
-            string foreLAndL = "路线总长L=" + MathTools.RoundStr(sumOfL, 2, false) + "km";
+            string lengthStr = "路线总长L=" + MathTools.RoundStr(sumOfL, 2, false) + "km";
             if (sumOfL <= L)
             {
-                foreLAndL += "≤[L]=" + MathTools.RoundStr(L, 1, true) + "km";
+                lengthStr += "≤[L]=" + MathTools.RoundStr(L, 1, true) + "km";
             }
             else
             {
-                foreLAndL += "＞[L]=" + MathTools.RoundStr(L, 1, true) + "km";
-                foreLAndL = OtherTools.AlertStr(foreLAndL);
+                lengthStr += "＞[L]=" + MathTools.RoundStr(L, 1, true) + "km";
+                lengthStr = OtherTools.AlertStr(lengthStr);
             }
-            strs.Add(foreLAndL);
+            strs.Add(lengthStr);
 
             for (int i = 1; i < levelPoints.Count; i++)
             {

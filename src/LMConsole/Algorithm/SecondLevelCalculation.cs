@@ -186,8 +186,8 @@ namespace Algorithm
             string alertStr = "";
             
             /*----视线长度--*/
-            double l2, l1, deltalIn10m = 0, L2 = 0, hh=0;
-            string apostr="";
+            double l2, l1, sumOfDist = 0, L2 = 0, hh=0;
+            string diffName="";
             
             
             if (!isCaluclateMode)
@@ -214,21 +214,21 @@ namespace Algorithm
                 }
                 
                 L2 = Math.Max(l2, l1);
-                deltalIn10m = l2 + l1;
+                sumOfDist = l2 + l1;
 
                 if (IsDigitalLevel)
                 {
-                    bool isPointEndWith_5 = false;
+                    bool isMinlSatisfied = false;
                     
                     if (L2 >= minl)
                     {
-                        isPointEndWith_5 = true;
+                        isMinlSatisfied = true;
                         str2.Add("视线长度l=" + MathTools.SimplifyRoundStr(L2, 1) + "m≥" + MathTools.RoundStr(minl, 1, true) + "m;");
                     }
                     else
                     {
                         isSatisfied = false;
-                        isPointEndWith_5 = false;
+                        isMinlSatisfied = false;
                         str1 = str1 + OtherTools.AlertStr("l=" + MathTools.SimplifyRoundStr(L2, 1) + "m;");
                         alertStr = "视线长度l=" + MathTools.SimplifyRoundStr(L2, 1) + "m＜" + MathTools.RoundStr(minl, 1, true) + "m;";
                        
@@ -237,13 +237,13 @@ namespace Algorithm
 
                     if (L2 <= maxl)
                     {
-                        if (isPointEndWith_5) str1 = str1 + "l=" + MathTools.SimplifyRoundStr(L2, 1) + "m;";
+                        if (isMinlSatisfied) str1 = str1 + "l=" + MathTools.SimplifyRoundStr(L2, 1) + "m;";
                         str2.Add("视线长度l=" + MathTools.SimplifyRoundStr(L2, 1) + "m≤" + MathTools.RoundStr(maxl, 1, true) + "m;");
                     }
                     else
                     {
                         isSatisfied = false;
-                        if (isPointEndWith_5)
+                        if (isMinlSatisfied)
                             str1 = str1 + OtherTools.AlertStr("l=" + MathTools.SimplifyRoundStr(L2, 1) + "m;");
                         alertStr = "视线长度l=" + MathTools.SimplifyRoundStr(L2, 1) + "m＞" + MathTools.RoundStr(maxl, 1, true) + "m;";
                        
@@ -268,7 +268,7 @@ namespace Algorithm
                 }
                
 
-                station.distance = deltalIn10m;
+                station.distance = sumOfDist;
                 double deltal = l2 - l1;
                 station.differenceOfDist = deltal;
                 if (Math.Abs(deltal) <= vr)
@@ -499,27 +499,27 @@ namespace Algorithm
 
             station.deltah1 = station.backSight1 - station.foreSight1;
             L2 = MathTools.ConvertReading(ReadingUnit, station.deltah1);
-            apostr = "基、辅分划所测高差的差";
+            diffName = "基、辅分划所测高差的差";
             station.deltah2 = station.backSight2 - station.foreSight2;
             l1 = MathTools.ConvertReading(ReadingUnit, station.deltah2);
             if (!IsDigitalLevel)
             {
                 l1 = l1 + Math.Pow(-1.0, station.id) * (BackRuleK - ForeRuleK);
-                apostr = "黑红面所测高差的差";
+                diffName = "黑红面所测高差的差";
             }
             double deltahh = L2 - l1;
             station.deltah1minush2 = deltahh;
             if (Math.Abs(deltahh) <= deltah)
             {
                 str1 = str1  + "Δh=" + MathTools.SimplifyRoundStr(deltahh, 1) + "mm;";
-                str2.Add(apostr + "Δh=" + LevelStationInDegree.LineBreak+MathTools.SimplifyRoundStr(deltahh, 1) +
+                str2.Add(diffName + "Δh=" + LevelStationInDegree.LineBreak+MathTools.SimplifyRoundStr(deltahh, 1) +
                     "mm≤" + MathTools.RoundStr(deltah, 1, false) + "mm;");
             }
             else
             {
                 isSatisfied = false;
                 str1 = str1 + OtherTools.AlertStr("Δh=" + MathTools.SimplifyRoundStr(deltahh, 1) + "mm;");
-                alertStr = apostr + "Δh=" + LevelStationInDegree.LineBreak+
+                alertStr = diffName + "Δh=" + LevelStationInDegree.LineBreak+
                     MathTools.SimplifyRoundStr(deltahh, 1) + "mm＞" + MathTools.RoundStr(deltah, 1, false) + "mm;";
                 
                 str2.Add(OtherTools.AlertStr(alertStr));
@@ -601,17 +601,17 @@ namespace Algorithm
                     strs.Add("平差方式：根据测站数进行平差");
                 else
                     strs.Add("平差方式：根据距离进行平差");
-                string strzw = "往返高差不符值f=" + MathTools.RoundStr(calculatedf, 1, true) + "mm";
+                string closureStr = "往返高差不符值f=" + MathTools.RoundStr(calculatedf, 1, true) + "mm";
                 if (Math.Abs(calculatedf) <= f)
                 {
-                    strzw = strzw + "≤[f]" + LevelStationInDegree.LineBreak + "=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
+                    closureStr = closureStr + "≤[f]" + LevelStationInDegree.LineBreak + "=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
                 }
                 else
                 {
-                    strzw = strzw + "＞[f]" + LevelStationInDegree.LineBreak + "=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
-                    strzw = OtherTools.AlertStr(strzw);
+                    closureStr = closureStr + "＞[f]" + LevelStationInDegree.LineBreak + "=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
+                    closureStr = OtherTools.AlertStr(closureStr);
                 }
-                strs.Add(strzw);
+                strs.Add(closureStr);
             }
             else
             { 
@@ -621,17 +621,17 @@ namespace Algorithm
                     strs.Add("平差方式：根据测站数进行平差");
                 else
                     strs.Add("平差方式：根据距离进行平差");
-                string strzw = "闭合差f=" + MathTools.RoundStr(calculatedf, 1, true) + "mm";
+                string closureStr = "闭合差f=" + MathTools.RoundStr(calculatedf, 1, true) + "mm";
                 if (Math.Abs(calculatedf) <= f)
                 {
-                    strzw = strzw + "≤[f]" +LevelStationInDegree.LineBreak+ "=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
+                    closureStr = closureStr + "≤[f]" +LevelStationInDegree.LineBreak+ "=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
                 }
                 else
                 {
-                    strzw = strzw + "＞[f]" + LevelStationInDegree.LineBreak+"=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
-                    strzw = OtherTools.AlertStr(strzw);
+                    closureStr = closureStr + "＞[f]" + LevelStationInDegree.LineBreak+"=" + str3 + "=±" + MathTools.RoundStr(f, 1, false) + "mm";
+                    closureStr = OtherTools.AlertStr(closureStr);
                 }
-                strs.Add(strzw);
+                strs.Add(closureStr);
             }
 
             string str4 = "路线总长L=" + MathTools.RoundStr(sumOfL, 2, false) + "km";
@@ -744,9 +744,9 @@ namespace Algorithm
                     strs[0] = strs[0] + "(2-1)|";
                 else
                     strs[0] = strs[0]+"(1)|";
-                for (int then = 1; then < DigitalRepeatTimes; then++)
+                for (int i = 1; i < DigitalRepeatTimes; i++)
                 {
-                    strs[0] = strs[0] + "(2-" + (then + 1).ToString() + ")|";
+                    strs[0] = strs[0] + "(2-" + (i + 1).ToString() + ")|";
                 }
                 strs[0] = strs[0] + "(12)|(13)|(3)|(4)|(8)|(7)|(14)|(15)|||(10)|(9)|(11)||后视点\n→\n前视点";
             }
@@ -805,7 +805,7 @@ namespace Algorithm
         
         public override string getStationStr(int stationNo, out float spacing)
         {
-            string forereb = "<size=15>" + stations[stationNo - 1].ToString() + "</size>\n";
+            string str = "<size=15>" + stations[stationNo - 1].ToString() + "</size>\n";
             string str1 = "";
             string str2 = "";
             if (stationNo == 1)
@@ -826,19 +826,19 @@ namespace Algorithm
 
             if ((str1.Length + str2.Length) <= 6)
             {
-                forereb = forereb + str1 + "→" + str2;
+                str = str + str1 + "→" + str2;
                 spacing = 1.5f;
             }
             else if ((str1.Length + str2.Length) <= 10)
             {
-                forereb = forereb + str1 + "→\n" + str2;
+                str = str + str1 + "→\n" + str2;
                 spacing = 1f;
             }
             else {
-                forereb = forereb + str1 + "\n→\n" + str2;
+                str = str + str1 + "\n→\n" + str2;
                 spacing = 1f;
             }
-            return forereb;
+            return str;
         }
                 
         public override void addNewStation(LevelStationInDegree station,LevelStationInDegree station2=null)

@@ -191,15 +191,15 @@ namespace Algorithm
                     station.foreDist = Math.Abs(station.foreDownWire - station.foreUpWire);
                 }
 
-                double backDist_mm0 = MathTools.ConvertReading(ReadingUnit, station.backDist) / 10;
-                double foreDist_mm0 = MathTools.ConvertReading(ReadingUnit, station.foreDist) / 10;
+                double backDist = MathTools.ConvertReading(ReadingUnit, station.backDist) / 10;
+                double foreDist = MathTools.ConvertReading(ReadingUnit, station.foreDist) / 10;
                 if (IsDigitalLevel)
                 {
-                    backDist_mm0 = MathTools.ConvertHeight(ReadingUnit, station.backDist);
-                    foreDist_mm0 = MathTools.ConvertHeight(ReadingUnit, station.foreDist);
+                    backDist = MathTools.ConvertHeight(ReadingUnit, station.backDist);
+                    foreDist = MathTools.ConvertHeight(ReadingUnit, station.foreDist);
                 }
-                l1 = Math.Max(backDist_mm0, foreDist_mm0);
-                l2 = backDist_mm0 + foreDist_mm0;
+                l1 = Math.Max(backDist, foreDist);
+                l2 = backDist + foreDist;
                 if (l1 <= maxl)
                 {
                     str1 += "l=" + MathTools.SimplifyRoundStr(l1, 1) + "m;";
@@ -217,7 +217,7 @@ namespace Algorithm
 
 
                 // 前后视距差|Σ(后)L-Σ(前)L|≤3.0m
-                double d = backDist_mm0 - foreDist_mm0;
+                double d = backDist - foreDist;
                 station.differenceOfDist = d;
                 if (Math.Abs(d) <= vr)
                 {
@@ -402,7 +402,7 @@ namespace Algorithm
             // 基辅分划或黑红面(不同等级不同限差)所测高差之差
             station.deltah1 = station.backSight1 - station.foreSight1;
             double deltah1_mm = MathTools.ConvertReading(ReadingUnit, station.deltah1);
-            string alertRange = "基、辅分划所测高差的差";
+            string diffName = "基、辅分划所测高差的差";
             station.deltah2 = station.backSight2 - station.foreSight2;
             double deltah2_mm = MathTools.ConvertReading(ReadingUnit, station.deltah2);
             // 奇数：则取黑面高差+K1-K2
@@ -424,7 +424,7 @@ namespace Algorithm
                         deltah2_mm += Math.Pow(-1, station.id / 2) * (BackRuleK - ForeRuleK); // 通过id计算currentId
                     }
                 }
-                alertRange = "黑红面所测高差的差";
+                diffName = "黑红面所测高差的差";
             }
 
             double deltah = deltah1_mm - deltah2_mm;
@@ -432,13 +432,13 @@ namespace Algorithm
             if (Math.Abs(deltah) <= this.deltah)
             {
                 str1 += "Δh=" + MathTools.SimplifyRoundStr(deltah, 1) + "mm;";
-                str2.Add(alertRange + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltah, 1) + "mm≤" + MathTools.RoundStr(this.deltah, 1, false) + "mm;");
+                str2.Add(diffName + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltah, 1) + "mm≤" + MathTools.RoundStr(this.deltah, 1, false) + "mm;");
             }
             else
             {
                 isMeetSpec = false;
                 str1 += OtherTools.AlertStr("Δh=" + MathTools.SimplifyRoundStr(deltah, 1) + "mm;");
-                alertStr = alertRange + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltah, 1) + "mm＞" + MathTools.RoundStr(this.deltah, 1, false) + "mm;";
+                alertStr = diffName + "Δh=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(deltah, 1) + "mm＞" + MathTools.RoundStr(this.deltah, 1, false) + "mm;";
                 str2.Add(OtherTools.AlertStr(alertStr));
             }
 
@@ -478,29 +478,29 @@ namespace Algorithm
             // 左右路线高差检核，((后-前)1+(后-前)2)L-((后-前)1+(后-前)2)R
             if (!isInCalculate && MathTools.IsNumberEven(station.id) && station.id != 2)
             {
-                double fourMiD = 0.0;
+                double minusRuleK = 0.0;
                 if (!IsDigitalLevel)
                 {
                     if (MathTools.IsNumberEven(station.id / 2))//偶数
                     {
-                        fourMiD = -BackRuleK;
+                        minusRuleK = -BackRuleK;
                     }
                     else
                     {
-                        fourMiD = -ForeRuleK;
+                        minusRuleK = -ForeRuleK;
                     }
                 }
-                double backPrev2 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 4].foreSight1 + stations[station.id - 4].foreSight2 + fourMiD);
-                backPrev2 = (backPrev2 + fourMiD) / 2;
+                double backPrev2 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 4].foreSight1 + stations[station.id - 4].foreSight2 + minusRuleK);
+                backPrev2 = (backPrev2 + minusRuleK) / 2;
 
-                double forePrev2 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 3].foreSight1 + stations[station.id - 3].foreSight2 + fourMiD);
-                forePrev2 = (forePrev2 + fourMiD) / 2;
+                double forePrev2 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 3].foreSight1 + stations[station.id - 3].foreSight2 + minusRuleK);
+                forePrev2 = (forePrev2 + minusRuleK) / 2;
 
-                double backPrev1 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 2].backSight1 + stations[station.id - 2].backSight2 + fourMiD);
-                backPrev1 = (backPrev1 + fourMiD) / 2;
+                double backPrev1 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 2].backSight1 + stations[station.id - 2].backSight2 + minusRuleK);
+                backPrev1 = (backPrev1 + minusRuleK) / 2;
 
-                double forePrev1 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 1].backSight1 + stations[station.id - 1].backSight2 + fourMiD);
-                forePrev1 = (forePrev1 + fourMiD) / 2;
+                double forePrev1 = MathTools.ConvertReading(ReadingUnit, stations[station.id - 1].backSight1 + stations[station.id - 1].backSight2 + minusRuleK);
+                forePrev1 = (forePrev1 + minusRuleK) / 2;
 
                 double deltat = backPrev2 - forePrev2 - (backPrev1 - forePrev1);
                 if (Math.Abs(deltat) <= this.deltat)
@@ -553,15 +553,15 @@ namespace Algorithm
             // 排序,使中间点与中间点之间的数据为一条路线，方便以后处理
             // 首尾点补充
             List<LevelStationInDegree> list = new List<LevelStationInDegree>();
-            int stationPlusNum_3 = stationCount / 2;
-            for (int i = 0; i < stationPlusNum_3; i++)
+            int doubleStationCount = stationCount / 2;
+            for (int i = 0; i < doubleStationCount; i++)
             {
                 list.Add(stations[i * 2]);
                 stations[i * 2].currentId = list.Count;
                 if (i != 0)
                     stations[i * 2].lastNumber = stations[i * 2 - 2].number;
             }
-            for (int i = stationPlusNum_3; i > 0; i--)
+            for (int i = doubleStationCount; i > 0; i--)
             {
                 list.Add(stations[(i - 1) * 2 + 1]);
                 stations[(i - 1) * 2 + 1].currentId = list.Count;

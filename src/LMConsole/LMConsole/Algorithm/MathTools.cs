@@ -601,10 +601,10 @@ namespace Algorithm
         /// <returns></returns>
         public static double GetAverageValue(params double[] paras)
         {
-            double targetMax = 0;
+            double sum = 0;
             for (int i = 0; i < paras.Length; i++)
-                targetMax += paras[i];
-            return  targetMax/ paras.Length;
+                sum += paras[i];
+            return  sum/ paras.Length;
         }
 
     }
