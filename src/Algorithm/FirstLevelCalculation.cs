@@ -696,7 +696,7 @@ namespace Algorithm
                     strs.Add("平差方式：根据测站数进行平差");
                 else
                     strs.Add("平差方式：根据距离进行平差");
-                string d1 ="" + "闭合差f=" + MathTools.RoundStr(calculatedf, 1, true) + "mm";
+                string d1 ="闭合差f=" + MathTools.RoundStr(calculatedf, 1, true) + "mm";
                 if (Math.Abs(calculatedf) <= f)
                 {
                     d1 = d1 + "≤[f]" + LevelStationInDegree.LineBreak + "=" + limit + "=±" + MathTools.RoundStr(f, 1, false) + "mm";

@@ -163,12 +163,12 @@ namespace Algorithm
 
             vr = 2; svr = 5;
 
-            L += (double)MathTools.Infinitesimal;
-            maxl += (double)MathTools.Infinitesimal;
-            vr += (double)MathTools.Infinitesimal;
-            svr += (double)MathTools.Infinitesimal;
-            deltaR += (double)MathTools.Infinitesimal;
-            deltah += (double)MathTools.Infinitesimal;
+            L += MathTools.Infinitesimal;
+            maxl += MathTools.Infinitesimal;
+            vr += MathTools.Infinitesimal;
+            svr += MathTools.Infinitesimal;
+            deltaR += MathTools.Infinitesimal;
+            deltah += MathTools.Infinitesimal;
 
         }
 
@@ -582,7 +582,7 @@ namespace Algorithm
                 }
             }
 
-            f += (double)MathTools.Infinitesimal;
+            f += MathTools.Infinitesimal;
             return str;
         }
         public override string outputStrs()

@@ -218,7 +218,7 @@ namespace Algorithm
                     return (id / 2).ToString() + "左";
             }
             else
-                return this.id.ToString() ?? "";
+                return this.id.ToString();
         }
 
         public void swapData()

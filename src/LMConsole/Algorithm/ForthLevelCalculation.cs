@@ -217,8 +217,7 @@ namespace Algorithm
 
             string[] ss = str.Split('/');
 
-            var str1 = ss[0];
-            var ss1 = str1.Split('|');
+            var ss1 = ss[0].Split('|');
             double.TryParse(ss1[0].Split('：')[1], out preCorrection);
             startPt = new LevelPointInDegree(ss1[1]);
             endPt = new LevelPointInDegree(ss1[2]);

@@ -691,7 +691,7 @@ namespace Algorithm
 
         public override string outputStrs()
         {
-            System.Text.StringBuilder str = new System.Text.StringBuilder();
+            StringBuilder str = new StringBuilder();
             if (IsDigitalLevel)
                 str.Append("SVM_c：");
             else

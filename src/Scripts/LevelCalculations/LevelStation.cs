@@ -15,8 +15,7 @@ namespace Algorithm
         {
             this.backSights = backSights;
             this.foreSights = foreSights;
-            int count = 0;
-            count = backSights.Length;
+            int count = backSights.Length;
             deltaH = new double[count];
             double sum = 0;
             for(int i = 0; i < count; i++)

@@ -129,7 +129,7 @@ namespace Algorithm
             if (num > 0)
                 return "+" + num.ToString();
             else
-                return num.ToString() ?? "";
+                return num.ToString();
         }
 
 

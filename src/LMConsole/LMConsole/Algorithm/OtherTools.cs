@@ -24,8 +24,7 @@ namespace Algorithm
         /// <returns></returns>
         public static double ForReadingReverseCalculate(double backH,double foreH,double backReading)
         {
-                double c =(backH - foreH) * 1000 + backReading;
-            return c;
+            return (backH - foreH) * 1000 + backReading;
         }
     }
 }
