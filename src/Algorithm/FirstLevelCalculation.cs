@@ -53,7 +53,7 @@ namespace Algorithm
         {
             get
             {
-                if (FirstLevelCalculation.LevelType == 2)
+                if (FirstLevelCalculation.LevelType == (int)LevelTypeInDegree.DigitalElectronic)
                     return true;
                 else
                     return false;
@@ -614,7 +614,7 @@ namespace Algorithm
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
                 distanceOfLevelPt += station.distance / 1000;
-                if (station.pointType == 2 || station.pointType == 3)
+                if (station.pointType == (int)LevelStationPtTypeInDegree.MiddlePoint || station.pointType == (int)LevelStationPtTypeInDegree.EndPoint)
                 {
                     //一个分段就是单节水准线路
                     LevelPointInDegree tmp = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
@@ -641,10 +641,10 @@ namespace Algorithm
             {
                 for (int i = 0; i < stationCount; i++)
                 {
-                    stations[i].pointType = 2;
+                    stations[i].pointType = (int)LevelStationPtTypeInDegree.MiddlePoint;
                 }
             }
-            stations[stationCount - 1].pointType = 3;
+            stations[stationCount - 1].pointType = (int)LevelStationPtTypeInDegree.EndPoint;
             stations[stationCount - 1].number = endPt.number;
             levelPoints = new List<LevelPointInDegree>();
             levelPoints.Add(startPt);
@@ -741,7 +741,7 @@ namespace Algorithm
         {
             for (int i = 0; i < stationCount; i++)
             {
-                if (stations[i].pointType == 2)
+                if (stations[i].pointType == (int)LevelStationPtTypeInDegree.MiddlePoint)
                     return false;
             }
             return true;

@@ -38,7 +38,7 @@ namespace Algorithm {
         private double sumVrTemp = 0;
         public static bool IsDigitalLevel {
             get {
-                if (LevelType == 2 || LevelType == 4)
+                if (LevelType == (int)LevelTypeInDegree.DigitalElectronic || LevelType == (int)LevelTypeInDegree.DigitalOpticalMechanical)
                     return true;
                 return false;
             }
@@ -374,7 +374,7 @@ namespace Algorithm {
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
                 distanceOfLevelPt += station.distance / 1000;
-                if (station.pointType == 2 || station.pointType == 3) {
+                if (station.pointType == (int)LevelStationPtTypeInDegree.MiddlePoint || station.pointType == (int)LevelStationPtTypeInDegree.EndPoint) {
                     LevelPointInDegree levelPt = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
                     levelPoints.Add(levelPt);
                     measuredDiff = 0;
@@ -389,7 +389,7 @@ namespace Algorithm {
             clearCalculateData();
             if (isAllPointsMiddlePt()) {
                 for (int i = 0; i < stationCount; i++) {
-                    stations[i].pointType = 2;
+                    stations[i].pointType = (int)LevelStationPtTypeInDegree.MiddlePoint;
                 }
             }
             List<LevelStationInDegree> levelStations1 = new List<LevelStationInDegree>();
@@ -411,7 +411,7 @@ namespace Algorithm {
             }
             stations = levelStations1;
             stations[0].lastNumber = startPt.number;
-            stations[stationCount - 1].pointType = 3;
+            stations[stationCount - 1].pointType = (int)LevelStationPtTypeInDegree.EndPoint;
             stations[stationCount - 1].number = endPt.number;
             for (int i = 0; i < stationCount; i++) {
                 if (MathTools.IsNumberEven(stations[i].id)) {
@@ -472,7 +472,7 @@ namespace Algorithm {
         }
         public bool isAllPointsMiddlePt() {
             for (int i = 0; i < stationCount; i++) {
-                if (stations[i].pointType == 2)
+                if (stations[i].pointType == (int)LevelStationPtTypeInDegree.MiddlePoint)
                     return false;
             }
             return true;

@@ -89,7 +89,7 @@ namespace Algorithm
         /// <returns></returns>
         public static bool IsDigitalLevel
         {
-            get { if (LevelType == 2 || LevelType == 4) return true; else return false; }
+            get { if (LevelType == (int)LevelTypeInDegree.DigitalElectronic || LevelType == (int)LevelTypeInDegree.DigitalOpticalMechanical) return true; else return false; }
         }
 
         /// <summary>
@@ -540,7 +540,7 @@ namespace Algorithm
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
                 distanceOfLevelPt += station.distance / 1000;
-                if (station.pointType == 2 || station.pointType == 3)
+                if (station.pointType == (int)LevelStationPtTypeInDegree.MiddlePoint || station.pointType == (int)LevelStationPtTypeInDegree.EndPoint)
                 {
                     LevelPointInDegree p = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
                     levelPoints.Add(p);
@@ -563,10 +563,10 @@ namespace Algorithm
             {
                 for (int i = 0; i < stationCount; i++)
                 {
-                    stations[i].pointType = 2;
+                    stations[i].pointType = (int)LevelStationPtTypeInDegree.MiddlePoint;
                 }
             }
-            stations[stationCount - 1].pointType = 3;
+            stations[stationCount - 1].pointType = (int)LevelStationPtTypeInDegree.EndPoint;
             stations[stationCount - 1].number = endPt.number;
 
             levelPoints = new List<LevelPointInDegree>();
@@ -678,7 +678,7 @@ namespace Algorithm
         {
             for (int i = 0; i < stationCount; i++)
             {
-                if (stations[i].pointType == 2) return false;
+                if (stations[i].pointType == (int)LevelStationPtTypeInDegree.MiddlePoint) return false;
             }
             return true;
         }

@@ -10,7 +10,7 @@ namespace Algorithm
         public static bool IsDigitalLevel
         {
             get {
-                if (LevelType == 2) return true;
+                if (LevelType == (int)LevelTypeInDegree.DigitalElectronic) return true;
                 else return false;
             }
         }
@@ -545,7 +545,7 @@ namespace Algorithm
                 measuredDiff = measuredDiff + MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations = numberOfStations + 1;
                 distanceOfLevelPt = distanceOfLevelPt + station.distance / 1000.0;
-                if (station.pointType == 2 || station.pointType == 3) {
+                if (station.pointType == (int)LevelStationPtTypeInDegree.MiddlePoint || station.pointType == (int)LevelStationPtTypeInDegree.EndPoint) {
                     LevelPointInDegree levelPoint =
                         new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
                     levelPoints.Add(levelPoint);
@@ -566,10 +566,10 @@ namespace Algorithm
 
             if (this.isAllPointsMiddlePt()) {
                 for (int i = 0; i < stationCount;i++ ) {
-                    stations[i].pointType = 2;           //如果是点之记中的里程增加方向而不是记录手簿中的方向。
+                    stations[i].pointType = (int)LevelStationPtTypeInDegree.MiddlePoint;           //如果是点之记中的里程增加方向而不是记录手簿中的方向。
                 }
             }            
-            stations[stationCount - 1].pointType = 3;
+            stations[stationCount - 1].pointType = (int)LevelStationPtTypeInDegree.EndPoint;
             stations[stationCount - 1].number = endPt.number;
 
             levelPoints = new List<LevelPointInDegree>();
@@ -664,7 +664,7 @@ namespace Algorithm
         //但一等水准中的复测记录手簿要把它的后点至前点的关系尹出来。这个是国家一等水准要求的。
         public bool isAllPointsMiddlePt() {
             for (int i = 0; i < stationCount; i++) {
-                if (stations[i].pointType == 2)
+                if (stations[i].pointType == (int)LevelStationPtTypeInDegree.MiddlePoint)
                     return false;
             }
             return true;

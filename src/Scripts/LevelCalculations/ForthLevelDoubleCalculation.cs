@@ -11,7 +11,7 @@ namespace Algorithm
         {
             get
             {
-                if (LevelType == 2 || LevelType == 4) return true;
+                if (LevelType == (int)LevelTypeInDegree.DigitalElectronic || LevelType == (int)LevelTypeInDegree.DigitalOpticalMechanical) return true;
                 return false;
             }
         }
@@ -523,7 +523,7 @@ namespace Algorithm
                 measuredDiff += MathTools.ConvertReading(ReadingUnit, station.averageH);
                 numberOfStations++;
                 distanceOfLevelPt += station.distance / 1000.0;
-                if (station.pointType == 2 || station.pointType == 3)
+                if (station.pointType == (int)LevelStationPtTypeInDegree.MiddlePoint || station.pointType == (int)LevelStationPtTypeInDegree.EndPoint)
                 {
                     LevelPointInDegree levelPt = new LevelPointInDegree(station.number, numberOfStations, distanceOfLevelPt, measuredDiff);
                     levelPoints.Add(levelPt);
@@ -545,7 +545,7 @@ namespace Algorithm
             {
                 for (int i = 0; i < stationCount; i++)
                 {
-                    stations[i].pointType = 2;
+                    stations[i].pointType = (int)LevelStationPtTypeInDegree.MiddlePoint;
                 }
             }
 
@@ -576,7 +576,7 @@ namespace Algorithm
 
 
             stations[0].lastNumber = startPt.number;
-            stations[stationCount - 1].pointType = 3;
+            stations[stationCount - 1].pointType = (int)LevelStationPtTypeInDegree.EndPoint;
             stations[stationCount - 1].number = endPt.number;
 
             // 数据交换
@@ -671,7 +671,7 @@ namespace Algorithm
         {
             for (int i = 0; i < stationCount; i++)
             {
-                if (stations[i].pointType == 2)
+                if (stations[i].pointType == (int)LevelStationPtTypeInDegree.MiddlePoint)
                     return false;
             }
             return true;
