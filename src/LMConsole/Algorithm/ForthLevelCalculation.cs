@@ -414,34 +414,34 @@ namespace Algorithm
             if (IsDigitalLevel)
             {
                 //后：基（mm）
-                double retK_2 = MathTools.ConvertReading(ReadingUnit, station.backSight1 - station.backSight2);
-                station.backKplusSight = retK_2;
-                if (Math.Abs(retK_2) <= deltaR)
+                double backDeltaR = MathTools.ConvertReading(ReadingUnit, station.backSight1 - station.backSight2);
+                station.backKplusSight = backDeltaR;
+                if (Math.Abs(backDeltaR) <= deltaR)
                 {
-                    str1 += "ΔR后=" + MathTools.SimplifyRoundStr(retK_2, 1) + "mm;";
-                    str2.Add("基辅分划读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(retK_2, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
+                    str1 += "ΔR后=" + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm;";
+                    str2.Add("基辅分划读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
                 }
                 else
                 {
                     b1 = false;
-                    str1 += OtherTools.AlertStr("ΔR后=" + MathTools.SimplifyRoundStr(retK_2, 1) + "mm;");
-                    tempstr = "基辅分划读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(retK_2, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
+                    str1 += OtherTools.AlertStr("ΔR后=" + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm;");
+                    tempstr = "基辅分划读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
                     str2.Add(OtherTools.AlertStr(tempstr));
                 }
 
                 //前：基（mm）
-                double retK_4 = MathTools.ConvertReading(ReadingUnit, station.foreSight1 - station.foreSight2);
-                station.foreKplusSight = retK_4;
-                if (Math.Abs(retK_4) <= deltaR)
+                double foreDeltaR = MathTools.ConvertReading(ReadingUnit, station.foreSight1 - station.foreSight2);
+                station.foreKplusSight = foreDeltaR;
+                if (Math.Abs(foreDeltaR) <= deltaR)
                 {
-                    str1 += "ΔR前=" + MathTools.SimplifyRoundStr(retK_4, 1) + "mm;";
-                    str2.Add("基辅分划读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(retK_4, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
+                    str1 += "ΔR前=" + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm;";
+                    str2.Add("基辅分划读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
                 }
                 else
                 {
                     b1 = false;
-                    str1 += OtherTools.AlertStr("ΔR前 = " + MathTools.SimplifyRoundStr(retK_4, 1) + "mm;");
-                    tempstr = "基辅分划读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(retK_4, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
+                    str1 += OtherTools.AlertStr("ΔR前 = " + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm;");
+                    tempstr = "基辅分划读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
                     str2.Add(OtherTools.AlertStr(tempstr));
                 }
             }
@@ -451,40 +451,40 @@ namespace Algorithm
 
                 //黑红面读数差
                 //后：黑-红（mm）
-                double retK_2 = MathTools.ConvertReading(ReadingUnit, station.backSight1 - station.backSight2);
+                double backDeltaR = MathTools.ConvertReading(ReadingUnit, station.backSight1 - station.backSight2);
                 //前视+或 后视-K
-                if (MathTools.IsNumberEven(station.id)) retK_2 += ForeRuleK;
-                else retK_2 += BackRuleK;
-                station.backKplusSight = retK_2;
-                if (Math.Abs(retK_2) <= deltaR)
+                if (MathTools.IsNumberEven(station.id)) backDeltaR += ForeRuleK;
+                else backDeltaR += BackRuleK;
+                station.backKplusSight = backDeltaR;
+                if (Math.Abs(backDeltaR) <= deltaR)
                 {
-                    str1 += "ΔR后=" + MathTools.SimplifyRoundStr(retK_2, 1) + "mm;";
-                    str2.Add("黑红面读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + "K + 黑-红=" + MathTools.SimplifyRoundStr(retK_2, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
+                    str1 += "ΔR后=" + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm;";
+                    str2.Add("黑红面读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + "K + 黑-红=" + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
                 }
                 else
                 {
                     b1 = false;
-                    str1 += OtherTools.AlertStr("ΔR后=" + MathTools.SimplifyRoundStr(retK_2, 1) + "mm;");
-                    tempstr = "黑红面读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + "K + 黑-红=" + MathTools.SimplifyRoundStr(retK_2, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
+                    str1 += OtherTools.AlertStr("ΔR后=" + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm;");
+                    tempstr = "黑红面读数差ΔR(后视)=" + LevelStationInDegree.LineBreak + "K + 黑-红=" + MathTools.SimplifyRoundStr(backDeltaR, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
                     str2.Add(OtherTools.AlertStr(tempstr));
                 }
 
                 //前：黑-红（mm）
-                double retK_4 = MathTools.ConvertReading(ReadingUnit, station.foreSight1 - station.foreSight2);
+                double foreDeltaR = MathTools.ConvertReading(ReadingUnit, station.foreSight1 - station.foreSight2);
                 //前视+或 后视-K
-                if (MathTools.IsNumberEven(station.id)) retK_4 += BackRuleK;
-                else retK_4 += ForeRuleK;
-                station.foreKplusSight = retK_4;
-                if (Math.Abs(retK_4) <= deltaR)
+                if (MathTools.IsNumberEven(station.id)) foreDeltaR += BackRuleK;
+                else foreDeltaR += ForeRuleK;
+                station.foreKplusSight = foreDeltaR;
+                if (Math.Abs(foreDeltaR) <= deltaR)
                 {
-                    str1 += "ΔR前=" + MathTools.SimplifyRoundStr(retK_4, 1) + "mm;";
-                    str2.Add("黑红面读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + "K+黑-红=" + MathTools.SimplifyRoundStr(retK_4, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
+                    str1 += "ΔR前=" + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm;";
+                    str2.Add("黑红面读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + "K+黑-红=" + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm≤" + MathTools.RoundStr(deltaR, 1, false) + "mm;");
                 }
                 else
                 {
                     b1 = false;
-                    str1 += OtherTools.AlertStr("ΔR前=" + MathTools.SimplifyRoundStr(retK_4, 1) + "mm;");
-                    tempstr = "黑红面读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + "K+黑-红=" + MathTools.SimplifyRoundStr(retK_4, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
+                    str1 += OtherTools.AlertStr("ΔR前=" + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm;");
+                    tempstr = "黑红面读数差ΔR(前视)=" + LevelStationInDegree.LineBreak + "K+黑-红=" + MathTools.SimplifyRoundStr(foreDeltaR, 1) + "mm＞" + MathTools.RoundStr(deltaR, 1, false) + "mm;";
                     str2.Add(OtherTools.AlertStr(tempstr));
                 }
 
